@@ -204,7 +204,7 @@ namespace RalroRex.ViewModels.Settings
         /// </summary>
         public async void ResetChecklist()
         {
-            var result = await App.Database.CleanInstructionList(PersistanceManager.GetLanguageName());
+            await App.Database.CleanInstructionList(PersistanceManager.GetLanguageName());
 
             MessagingCenter.Send(this, "UpdateList");
         }

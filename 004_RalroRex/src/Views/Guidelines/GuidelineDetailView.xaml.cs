@@ -266,7 +266,7 @@ namespace RalroRex.Views.Guidelines
             PersistanceManager.SetSelectedAuthority(AuthorityList[authorityIndex].SitecoreId);
         }
 
-        private void NavigationBar_Click(object sender, ItemTappedEventArgs e)
+        private void NavigationBar_Click(object sender, EventArgs e)
         {
             Navigation.PopAsync();
         }

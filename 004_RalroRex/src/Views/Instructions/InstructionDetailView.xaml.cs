@@ -198,7 +198,7 @@ namespace RalroRex.Views.Instructions
             }
         }
 
-        void NavigationBar_Click(object sender, ItemTappedEventArgs e)
+        void NavigationBar_Click(object sender, EventArgs e)
         {
             // Both subscriptions have to be dropped before leaving, or a popped page keeps
             // reacting to checkbox and settings messages.

@@ -108,7 +108,7 @@ namespace RalroRex.Views.Instructions
             ((TabbedMainView)this.Parent.Parent).GoToPage(2);
         }
 
-        private void NavigationBar_Click(object sender, ItemTappedEventArgs e)
+        private void NavigationBar_Click(object sender, System.EventArgs e)
         {
             Navigation.PopAsync();
         }

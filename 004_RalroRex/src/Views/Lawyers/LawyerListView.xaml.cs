@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using RalroRex.ViewModels.Lawyers;
-using RalroRex.ViewModels.Tabbed;
 using RalroRex.Views.Tabbed;
 using Xamarin.Forms.Xaml;
 

@@ -27,7 +27,7 @@ namespace RalroRex.Views.Legal_Information
 			LegalContent.Text = content;
 		}
 
-		void NavigationBar_Click(object sender, ItemTappedEventArgs e)
+		void NavigationBar_Click(object sender, System.EventArgs e)
 		{
 			// Pops one page off the navigation stack, returning to whatever page pushed this one.
 			Navigation.PopAsync();

@@ -54,7 +54,7 @@ namespace RalroRex.Views.Login
             DisplayAlert("Error", connexionInspector.NoConnectionMessage, "OK");
         }
 
-        private void NavigationBar_Click(object sender, ItemTappedEventArgs e)
+        private void NavigationBar_Click(object sender, System.EventArgs e)
         {
             // The back tap closes the page as a modal.
             Navigation.PopModalAsync();

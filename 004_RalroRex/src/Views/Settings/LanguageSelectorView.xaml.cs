@@ -9,7 +9,6 @@ using RalroRex.Services.Sitecore.Settings.Models;
 using RalroRex.Utils.Helpers;
 using RalroRex.Views.Tabbed;
 using Plugin.Connectivity;
-using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -76,7 +75,7 @@ namespace RalroRex.Views.Settings
             NavigationBar_Click(sender, null);
         }
 
-        private async void NavigationBar_Click(object sender, ItemTappedEventArgs e)
+        private async void NavigationBar_Click(object sender, EventArgs e)
         {
             try
             {

@@ -49,7 +49,7 @@ namespace RalroRex.Views.WebViewer
         /// Handler for the header bar's back arrow; it pops this page rather than moving back in
         /// the web history.
         /// </summary>
-        void NavigationBar_Click(object sender, ItemTappedEventArgs e)
+        void NavigationBar_Click(object sender, EventArgs e)
         {
             Navigation.PopAsync();
         }

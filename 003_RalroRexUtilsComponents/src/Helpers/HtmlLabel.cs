@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+
+namespace RalroRex.Utils.Helpers
+{
+    /// <summary>
+    /// A label whose Text is HTML markup.
+    /// </summary>
+    public class HtmlLabel : Label
+    {
+        public HtmlLabel()
+        {
+            TextType = TextType.Html;
+        }
+    }
+}
