@@ -18,9 +18,10 @@ namespace RalroRex.LocalStorage
 
         public DawnRaidDatabase(string dbPath)
         {
-            // The second argument stores DateTime values as ticks; CreateTableAsync only creates
-            // or extends tables, so existing rows survive.
-            database = new SQLiteAsyncConnection(dbPath, true);
+            // The last argument stores DateTime values as ticks; CreateTableAsync only creates
+            // or extends tables, so existing rows survive. Without FullMutex every call takes the
+            // connection's lock, so the tabs' concurrent InsertAll transactions don't interleave.
+            database = new SQLiteAsyncConnection(dbPath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, true);
             // The constructor blocks on each table creation so every table exists before any query
             // runs.
             database.CreateTableAsync<Lawyer>().Wait();

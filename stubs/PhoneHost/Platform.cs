@@ -119,7 +119,7 @@ namespace PhoneHost
 
         public Color GetNamedColor(string name) => Color.Default;
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => Task.FromResult<Stream>(new MemoryStream());
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new AppStorage();
 
         /// <summary>What the phone would open: a call, a mail or a page.</summary>
         public void OpenUriAction(Uri uri) => log("phone opens: " + uri.OriginalString);
@@ -144,6 +144,19 @@ namespace PhoneHost
             var width = Math.Min(text.Length * 8, double.IsInfinity(widthConstraint) ? double.MaxValue : widthConstraint);
             return new SizeRequest(new Size(width, 20 * Math.Ceiling(text.Length * 8 / Math.Max(width, 1))));
         }
+    }
+
+    /// <summary>The app's own storage (Xamarin.Forms keeps its image cache there): a folder in the data folder.</summary>
+    public class AppStorage : IIsolatedStorageFile
+    {
+        private static string Full(string path) => Path.Combine(FileHelper.DataFolder, "storage", path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     public class SystemResourcesProvider : ISystemResourcesProvider
