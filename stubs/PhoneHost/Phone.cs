@@ -57,6 +57,7 @@ namespace PhoneHost
 
             Device.PlatformServices = new PhonePlatformServices(phone.Loop, phone.Write);
             Device.Info = new PhoneDeviceInfo();
+            Ticker.SetDefault(new PhoneTicker(phone.Loop));
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
             DependencyService.Register<IFileHelper, FileHelper>();
             DependencyService.Register<IStatusBarSpinner, StatusBarSpinner>();
@@ -163,7 +164,7 @@ namespace PhoneHost
         private void Use(string kind, string text, string value)
         {
             var index = Targets.FindIndex(x => x.Kind == kind && x.Text.Contains(text));
-            if (index < 0) throw new InvalidOperationException("nothing to " + kind + " with '" + text + "' on:\n" + Screen);
+            if (index < 0) throw new InvalidOperationException("nothing to " + kind + " with '" + text + "' on:\n" + Screen + "\nafter:\n" + string.Join("\n", Log));
             var error = Do(kind + " " + (index + 1) + (value == null ? "" : " " + value));
             if (error != null) throw new InvalidOperationException(error);
         }
