@@ -42,6 +42,9 @@ namespace PhoneHost
         public string Screen => string.Join("\n", lines);
         public RalroRex.App App { get; private set; }
 
+        /// <summary>How long the app must be still before a step counts as done.</summary>
+        public int QuietMs { get; set; } = 20;
+
         /// <summary>
         /// Starts the app as a fresh process would, with its files in dataFolder.
         /// </summary>
@@ -74,7 +77,15 @@ namespace PhoneHost
                 phone.Settle();
             }
 
-            MessagingCenter.Subscribe<Page, AlertArguments>(phone, Page.AlertSignalName, (page, arguments) => phone.alerts.Add(arguments));
+            MessagingCenter.Subscribe<Page, AlertArguments>(phone, Page.AlertSignalName, (page, arguments) =>
+            {
+                // As on the phone, a page that is no longer part of the app (its tabs were rebuilt)
+                // shows no alert: its question counts as dismissed.
+                Element root = page;
+                while (root.Parent != null) root = root.Parent;
+                if (root == Application.Current || phone.Modals.Contains(root) || PopupNavigation.Instance.PopupStack.Contains(root)) phone.alerts.Add(arguments);
+                else arguments.SetResult(false);
+            });
             phone.Run(() =>
             {
                 phone.App = new RalroRex.App();
@@ -95,10 +106,10 @@ namespace PhoneHost
         public void Run(Action action) => Loop.Post(action);
 
         /// <summary>
-        /// Works until the app is quiet: no work for quietMs and no visible spinner (at most
-        /// maxWaitMs for a spinner), then shows the screen.
+        /// Works until the app is quiet: no work for QuietMs, and none of its handlers or loads still
+        /// running nor a spinner showing (unless an alert waits for the user), at most maxWaitMs.
         /// </summary>
-        public void Settle(int quietMs = 40, int maxWaitMs = 5000)
+        public void Settle(int maxWaitMs = 10000)
         {
             var started = DateTime.UtcNow;
             while (true)
@@ -107,11 +118,11 @@ namespace PhoneHost
                 {
                     while (Loop.RunOne(0)) { }
                     Loop.Execute(SyncPages);
-                } while (Loop.RunOne(0) || Loop.RunOne(quietMs));
+                } while (Loop.RunOne(0) || Loop.RunOne(QuietMs));
 
                 Render();
-                var loading = lines.Any(l => l == "(loading...)") && alerts.Count == 0;
-                if (!loading || (DateTime.UtcNow - started).TotalMilliseconds > maxWaitMs)
+                var busy = alerts.Count == 0 && (Loop.Pending > 0 || lines.Contains("(loading...)"));
+                if (!busy || (DateTime.UtcNow - started).TotalMilliseconds > maxWaitMs)
                 {
                     return;
                 }
@@ -216,7 +227,15 @@ namespace PhoneHost
             foreach (var page in now)
             {
                 page.IsPlatformEnabled = true;
-                if (page is ContentPage && page.Width <= 0) page.Layout(new Rectangle(0, 0, 360, 640));
+                if (!(page is ContentPage)) continue;
+                // A renderer for each new view, then a layout of the page on the screen.
+                var added = page.Descendants().OfType<VisualElement>().Where(v => !v.IsPlatformEnabled).ToList();
+                foreach (var view in added) view.IsPlatformEnabled = true;
+                if (added.Count > 0 || page.Width <= 0)
+                {
+                    page.Layout(new Rectangle(0, 0, 360, 640));
+                    page.ForceLayout();
+                }
             }
             foreach (var page in now.Where(p => !shown.Contains(p)).ToList()) page.SendAppearing();
             shown = now;
@@ -309,7 +328,7 @@ namespace PhoneHost
 
         private void RenderView(View view)
         {
-            if (view == null || !view.IsVisible) return;
+            if (view == null || !view.IsVisible || view.Opacity == 0) return;
 
             var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
             if (tap != null)
@@ -422,7 +441,7 @@ namespace PhoneHost
 
         private static void Collect(Element element, List<string> texts, List<string> images)
         {
-            if (element is VisualElement visual && !visual.IsVisible) return;
+            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0)) return;
             if (element is Label label && LabelText(label).Length > 0) texts.Add(LabelText(label));
             if (element is TextCell textCell) texts.Add(textCell.Text);
             if (element is Image image && image.Source is FileImageSource file) images.Add(file.File);

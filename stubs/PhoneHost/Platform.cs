@@ -22,6 +22,14 @@ namespace PhoneHost
         public Thread Thread { get; set; } = Thread.CurrentThread;
         public Action<Exception> OnError { get; set; } = e => Console.WriteLine("app error: " + e);
 
+        private int pending;
+
+        /// <summary>The app's async void methods (its handlers and loads) still running.</summary>
+        public int Pending => pending;
+
+        public override void OperationStarted() => Interlocked.Increment(ref pending);
+        public override void OperationCompleted() => Interlocked.Decrement(ref pending);
+
         public override void Post(SendOrPostCallback d, object state) => queue.Add(() => d(state));
 
         public override void Send(SendOrPostCallback d, object state)

@@ -8,6 +8,7 @@ using RalroRex.Views.Settings;
 using RalroRex.Views.WebViewer;
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Windows.Input;
 using RalroRex.LocalStorage;
 using Plugin.Connectivity;
@@ -117,8 +118,9 @@ namespace RalroRex.ViewModels.Settings
             Phone = PersistanceManager.GetPhonePrefix() + PersistanceManager.GetPhoneNumber();
             Country = PersistanceManager.GetCountryName();
 
-            // Subscriptions are made in the constructor with no matching Unsubscribe here, so each
-            // new instance adds another subscriber.
+            // Subscriptions are made in the constructor with no matching Unsubscribe here, so the
+            // settings of tabs that were rebuilt still listen; CountryChange answers only its own
+            // country page.
             MessagingCenter.Subscribe<CountrySelectorView, ContryForSettingsModel>(this, "CountryChangeForSettings", CountryChange);
             MessagingCenter.Subscribe<PhoneChangeView>(this, "PhoneChange", PhoneChange);
 
@@ -148,6 +150,8 @@ namespace RalroRex.ViewModels.Settings
         /// </summary>
         private async void CountryChange(CountrySelectorView sender, ContryForSettingsModel arg)
         {
+            if (!_Navigation.NavigationStack.Contains(sender)) return;
+
             await App.Database.CleanLawyerList();
 
             string number = PersistanceManager.GetPhoneNumber();
