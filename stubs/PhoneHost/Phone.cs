@@ -384,6 +384,10 @@ namespace PhoneHost
             ((IElementController)picker).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
         }
 
+        /// <summary>A recycling list's own cell for each shown item, as its renderer keeps one a row.</summary>
+        private readonly System.Runtime.CompilerServices.ConditionalWeakTable<ListView, Dictionary<object, Cell>> rowCells =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<ListView, Dictionary<object, Cell>>();
+
         private void RenderList(ListView list)
         {
             if (list.Header is View header) RenderView(header);
@@ -397,7 +401,7 @@ namespace PhoneHost
                     for (var i = 0; i < group.Count; i++)
                     {
                         int groupIndex = g, inGroup = i;
-                        var cell = group[i];
+                        var cell = RowCell(list, group, i);
                         RenderCell(list, cell, () => list.NotifyRowTapped(groupIndex, inGroup, cell));
                     }
                 }
@@ -407,11 +411,25 @@ namespace PhoneHost
                 for (var i = 0; i < items.Count; i++)
                 {
                     int index = i;
-                    var cell = items[i];
+                    var cell = RowCell(list, items, i);
                     RenderCell(list, cell, () => list.NotifyRowTapped(index, cell));
                 }
             }
             if (list.Footer is View footer) RenderView(footer);
+        }
+
+        private Cell RowCell(ListView list, ITemplatedItemsList<Cell> items, int index)
+        {
+            if (list.CachingStrategy != ListViewCachingStrategy.RecycleElement) return items[index];
+            var item = items.ListProxy[index];
+            var cells = rowCells.GetOrCreateValue(list);
+            if (!cells.TryGetValue(item, out var cell))
+            {
+                cell = items.ActivateContent(index, item);
+                if (cell.Parent == null) cell.Parent = list;
+                cells[item] = cell;
+            }
+            return cell;
         }
 
         private void RenderCell(ListView list, Cell cell, Action tapRow)
