@@ -151,5 +151,192 @@ namespace RalroRex.Tests
             Assert.Equal(new[] { "Anna Becker", "Jonas Weber", "Lea Fischer" }, Phone.Screen.Split('\n').Where(l => l.Contains(" ") && new[] { "Anna", "Jonas", "Lea " }.Any(l.StartsWith)));
         }
 
+        [Fact]
+        public async Task Settings_change_country_language_and_phone_and_rebuild_the_tabs()
+        {
+            StartAsGuest();
+            Phone.GoToTab("Lawyers");
+            Phone.GoToTab("Settings");
+            Phone.Tap("Phone number");
+            Phone.Do("type 3 +44");
+            Phone.Do("type 4 7000");
+            Phone.Tap("GoBackDisable");
+            Assert.Contains("Phone number / +447000", Phone.Screen);
+
+            Phone.Tap("Language");
+            Phone.Pick("Choose your language", 1);
+            Assert.Contains("Language / German", Phone.Screen);
+            Phone.GoToTab("Home");
+            Assert.Contains("Drücken Sie den Knopf", Phone.Screen);
+
+            Phone.GoToTab("Settings");
+            Phone.Tap("Country");
+            Phone.Tap("row: United Kingdom");
+            Assert.Contains("Country / United Kingdom", Phone.Screen);
+            Assert.Contains("Language / English", Phone.Screen);
+            Assert.Contains("[5] Settings*", Phone.Screen);
+            Assert.Equal(("+44", "7000", "dawnraid.uk@taldaren.example"), (PersistanceManager.GetPhonePrefix(), PersistanceManager.GetPhoneNumber(), PersistanceManager.GetDefaultEmail()));
+            Assert.Equal(new[] { "Oliver Hughes", "Emily Clarke" }, (await App.Database.GetLawyerList()).Select(l => l.DisplayName));
+
+            Phone.Tap("Need help?");
+            Phone.Tap("Terms and Conditions");
+            Assert.Contains("These terms govern", Phone.Screen);
+            Phone.Tap("GoBackDisable");
+            Phone.Tap("Privacy Policy");
+            Assert.Contains("Your settings stay on your phone.", Phone.Screen);
+            Assert.Contains("phone opens: mailto:dawnraid.support@taldaren.example?subject=TALDAREN%20Dawn%20Raid%20Assistant%20support&body=", Phone.Log);
+        }
+
+        [Fact]
+        public async Task Settings_reset_the_checklist_after_confirming_and_the_open_checklist_follows()
+        {
+            StartAsGuest();
+            Phone.GoToTab("Instructions");
+            Phone.Tap("row: Receptionist");
+            Phone.Tap("emptycheck");
+            Phone.Tap("emptycheck");
+            Assert.Contains("progress: 100%", Phone.Screen);
+
+            Phone.GoToTab("Settings");
+            Phone.Tap("Reset checklist items");
+            Phone.Tap("Cancel");
+            Phone.GoToTab("Instructions");
+            Assert.Contains("progress: 100%", Phone.Screen);
+
+            Phone.GoToTab("Settings");
+            Phone.Tap("Reset checklist items");
+            Phone.Tap("Reset");
+            Phone.GoToTab("Instructions");
+            Assert.Contains("progress: 0%", Phone.Screen);
+            Assert.DoesNotContain("fullcheck", Phone.Screen);
+            var role = (await App.Database.GetRoleList("en")).First();
+            foreach (var step in await App.Database.GetLocalInstructionList(role.SitecoreId, "en"))
+            {
+                Assert.False(await App.Database.CheckInstruction(step.SitecoreId, "en"));
+            }
+        }
+
+        [Fact]
+        public async Task Settings_log_in_a_guest_and_log_out_after_confirming()
+        {
+            StartAsGuest();
+            Phone.GoToTab("Lawyers");
+            Phone.GoToTab("Settings");
+            Phone.Tap("Login with your");
+            Phone.Type("Email", Account);
+            Phone.Type("Password", AccountPassword);
+            Phone.Tap("Login");
+            Assert.Contains("You are log in as " + Account, Phone.Screen);
+            Assert.Contains("[5] Settings*", Phone.Screen);
+            Assert.Equal(("Germany", Account), (PersistanceManager.GetCountryName(), PersistanceManager.GetUser()));
+
+            Phone.Tap("log out");
+            Phone.Tap("Cancel");
+            Assert.Equal(Account, PersistanceManager.GetUser());
+            Phone.Tap("log out");
+            Phone.Tap("Continue");
+            Assert.Contains("[2] Continue as Guest", Phone.Screen);
+            Assert.Null(PersistanceManager.GetUser());
+            Assert.Null(PersistanceManager.GetCountryId());
+            Assert.Empty(await App.Database.GetLawyerList());
+            Assert.Contains("analytics: stopped", Phone.Log);
+        }
+
+        [Fact]
+        public void Offline_each_tab_shows_what_was_cached()
+        {
+            StartAsAccount("Germany", 1);
+            CrossConnectivity.Current.IsConnected = false;
+            Start();
+            Assert.True(Phone.WaitFor("tabs:"));
+            Assert.Contains("Drücken Sie den Knopf", Phone.Screen);
+
+            Phone.GoToTab("Instructions");
+            Phone.Tap("row: Empfang");
+            Assert.Contains("Rufen Sie die Rechtsabteilung an", Phone.Screen);
+            Phone.Tap("Read the most important rules");
+            Assert.Contains("Keine Dokumente vernichten", Phone.Screen);
+
+            Phone.GoToTab("Guidelines");
+            Assert.Contains("For inspections by Bundeskartellamt and Europäische Kommission", Phone.Screen);
+            Phone.Tap("row: Während der Nachprüfung");
+            Assert.Contains("Anwaltsgeheimnis", Phone.Screen);
+
+            Phone.GoToTab("Lawyers");
+            Assert.Contains("Jonas Weber", Phone.Screen);
+            Assert.Contains("München", Phone.Screen);
+        }
+
+        [Fact]
+        public async Task Offline_content_never_cached_gives_the_no_connection_alert()
+        {
+            StartAsAccount();
+            var role = (await App.Database.GetRoleList("en")).First();
+            await App.Database.CleanLocalInstructionList(role.SitecoreId, "en");
+            var section = (await App.Database.GetGuidelineSectionList("en", Account)).First();
+            await App.Database.CleanLocalAuthoritiesList(section.SitecoreId, "en");
+            await App.Database.CleanMostImportantRuleList();
+            CrossConnectivity.Current.IsConnected = false;
+            Start();
+            Assert.True(Phone.WaitFor("tabs:"));
+
+            Phone.GoToTab("Instructions");
+            Phone.Tap("row: " + role.Title);
+            Assert.Contains("ALERT: Error", Phone.Screen);
+            Phone.Tap("OK");
+            Phone.Tap("row: Legal and management");
+            Phone.Tap("Read the most important rules");
+            Assert.Contains("ALERT: Error", Phone.Screen);
+            Phone.Tap("OK");
+
+            Phone.GoToTab("Guidelines");
+            Phone.Tap("row: " + section.Title);
+            Assert.Contains("ALERT: Error", Phone.Screen);
+            Phone.Tap("OK");
+
+            Phone.GoToTab("Settings");
+            Phone.Tap("Country");
+            Assert.Contains("No internet connection", Phone.Screen);
+            Phone.Tap("OK");
+            Phone.Tap("Language");
+            Assert.Contains("No internet connection", Phone.Screen);
+        }
+
+        [Fact]
+        public void Tabs_run_the_spinner_while_they_download_and_report_to_analytics()
+        {
+            StartAsAccount();
+            var log = string.Join("\n", Phone.Log);
+            Assert.Equal(1, Phone.Log.Count(l => l == "spinner: on"));
+            Assert.True(log.IndexOf("spinner: on") < log.IndexOf("analytics: started") && log.IndexOf("analytics: started") < log.IndexOf("spinner: off"), log);
+            Assert.Equal(1, Phone.Log.Count(l => l == "spinner: off"));
+
+            CrossConnectivity.Current.IsConnected = false;
+            Start();
+            Assert.True(Phone.WaitFor("tabs:"));
+            Assert.DoesNotContain("spinner: on", Phone.Log);
+            Assert.Contains("analytics: started", Phone.Log);
+        }
+
+        [Fact]
+        public void The_spinner_stops_only_once_all_four_tabs_have_reported()
+        {
+            StartAsGuest();
+            Phone.Log.Clear();
+            Page tabs = null;
+            var type = typeof(App).Assembly.GetType("RalroRex.Views.Tabbed.TabbedMainView");
+            Phone.Loop.Execute(() => tabs = (Page)Activator.CreateInstance(type, new object[] { false }));
+            Action<string> report = name => Phone.Loop.Execute(() => type.GetMethod("FinishToDownload").Invoke(tabs, new object[] { name }));
+
+            report("Home");
+            report("Instructions");
+            report("Guidelines");
+            report("Guidelines");
+            report("Settings");
+            Assert.Equal(new[] { "spinner: on", "analytics: started" }, Phone.Log);
+            report("Lawyers");
+            Assert.Equal("spinner: off", Phone.Log.Last());
+        }
+
     }
 }
