@@ -25,7 +25,7 @@ namespace RalroRex.Services.Sitecore.Settings
         /// <summary>
         /// One field of the app texts item, or "" when it can't be read.
         /// </summary>
-        private async Task<string> GetText(string fieldName, string language)
+        internal async Task<string> GetText(string fieldName, string language)
         {
             try
             {
