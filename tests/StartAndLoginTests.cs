@@ -31,7 +31,7 @@ namespace RalroRex.Tests
             StartAsGuest();
             CrossConnectivity.Current.IsConnected = false;
             Start();
-            Assert.True(Phone.WaitFor("tabs:"));
+            Assert.Contains("tabs:", Phone.Screen);
             Assert.Contains("Press the button below", Phone.Screen);
 
             PersistanceManager.CleanAllData();

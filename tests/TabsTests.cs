@@ -248,7 +248,7 @@ namespace RalroRex.Tests
             StartAsAccount("Germany", 1);
             CrossConnectivity.Current.IsConnected = false;
             Start();
-            Assert.True(Phone.WaitFor("tabs:"));
+            Assert.Contains("tabs:", Phone.Screen);
             Assert.Contains("Drücken Sie den Knopf", Phone.Screen);
 
             Phone.GoToTab("Instructions");
@@ -278,7 +278,7 @@ namespace RalroRex.Tests
             await App.Database.CleanMostImportantRuleList();
             CrossConnectivity.Current.IsConnected = false;
             Start();
-            Assert.True(Phone.WaitFor("tabs:"));
+            Assert.Contains("tabs:", Phone.Screen);
 
             Phone.GoToTab("Instructions");
             Phone.Tap("row: " + role.Title);
@@ -313,7 +313,7 @@ namespace RalroRex.Tests
 
             CrossConnectivity.Current.IsConnected = false;
             Start();
-            Assert.True(Phone.WaitFor("tabs:"));
+            Assert.Contains("tabs:", Phone.Screen);
             Assert.DoesNotContain("spinner: on", Phone.Log);
             Assert.Contains("analytics: started", Phone.Log);
         }

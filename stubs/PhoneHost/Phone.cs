@@ -43,7 +43,7 @@ namespace PhoneHost
         public RalroRex.App App { get; private set; }
 
         /// <summary>How long the app must be still before a step counts as done.</summary>
-        public int QuietMs { get; set; } = 20;
+        private const int QuietMs = 20;
 
         /// <summary>
         /// Starts the app as a fresh process would, with its files in dataFolder.
@@ -184,19 +184,6 @@ namespace PhoneHost
         {
             var error = Do("tab " + (Tabs.FindIndex(x => x.Title == title) + 1));
             if (error != null) throw new InvalidOperationException(error);
-        }
-
-        /// <summary>Waits, working, until the screen shows the text.</summary>
-        public bool WaitFor(string text, int timeoutMs = 5000)
-        {
-            var started = DateTime.UtcNow;
-            while (!Screen.Contains(text))
-            {
-                if ((DateTime.UtcNow - started).TotalMilliseconds > timeoutMs) return false;
-                Loop.RunOne(50);
-                Settle();
-            }
-            return true;
         }
 
         private Page MainPage => Application.Current?.MainPage;
