@@ -1,8 +1,10 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using Plugin.Connectivity;
 using RalroRex.LocalStorage;
+using Sitecore.MobileSDK.API;
 using Xamarin.Forms;
 using Xunit;
 
@@ -316,6 +318,34 @@ namespace RalroRex.Tests
             Assert.Contains("tabs:", Phone.Screen);
             Assert.DoesNotContain("spinner: on", Phone.Log);
             Assert.Contains("analytics: started", Phone.Log);
+        }
+
+        [Fact]
+        public async Task The_background_download_goes_on_past_images_that_fail_to_download()
+        {
+            var content = (SitecoreServer.Content)typeof(SitecoreServer).GetProperty("Data", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var images = content.Items.Where(i => i.Fields.ContainsKey("en")).Select(i => i.Fields["en"])
+                .SelectMany(f => f.Keys.Where(k => k == "RoleImage" || k == "GuideLineImage" || k == "AuthorityImage").Select(k => (f, k, f[k]))).ToList();
+            try
+            {
+                foreach (var (fields, key, _) in images) fields[key] = "";
+                StartAsAccount();
+            }
+            finally
+            {
+                foreach (var (fields, key, value) in images) fields[key] = value;
+            }
+
+            Assert.DoesNotContain(Phone.Log, l => l.StartsWith("app error"));
+            Assert.Contains("spinner: off", Phone.Log);
+            foreach (var role in await App.Database.GetRoleList("en"))
+            {
+                Assert.True(await App.Database.HasLocalInstructionContent(role.SitecoreId, "en"), role.Title);
+            }
+            foreach (var section in await App.Database.GetGuidelineSectionList("en", Account))
+            {
+                Assert.True(await App.Database.HasLocalAuthoritiesContent(section.SitecoreId, "en"), section.Title);
+            }
         }
 
         [Fact]

@@ -141,14 +141,12 @@ namespace RalroRex.Views.Guidelines
                 try
                 {
                     // Images go into the FFImageLoading cache for 90 days so cells and the detail
-                    // page can show them offline. A failed download is rethrown, which ends the
-                    // loop for the remaining sections and skips the FinishToDownload call at the
-                    // end.
+                    // page can show them offline. A failed download leaves only that image out;
+                    // the section's authorities and the remaining sections are still cached.
                     await ImageService.Instance.LoadUrl(section.Image, TimeSpan.FromDays(90)).DownloadOnlyAsync();
                 }
                 catch (Exception)
                 {
-                    throw;
                 }
 
                 // Each section's authority list is fetched and stored separately, keyed by section
@@ -164,7 +162,7 @@ namespace RalroRex.Views.Guidelines
                     }
                     catch(Exception)
                     {
-                        throw;
+                        // As with the section image, the authorities are stored without it.
                     }
                 }
 

@@ -36,8 +36,8 @@ namespace RalroRex.Views.Home
             InitializeComponent();
             NavigationPage.SetHasNavigationBar(this, false);
             _IsOffline = false;
-            // Not awaited, so the constructor returns while content loads; exceptions from this
-            // task are not observed here.
+            // Not awaited, so the constructor returns while content loads; a failed online load
+            // shows the cached texts.
             LoadOnlineContent();
         }
 
@@ -63,26 +63,34 @@ namespace RalroRex.Views.Home
 
             if (isConnected)
             { 
-                await new LoginSitecore().CheckSession(PersistanceManager.GetUser(), PersistanceManager.GetPassword());
+                try
+                {
+                    await new LoginSitecore().CheckSession(PersistanceManager.GetUser(), PersistanceManager.GetPassword());
 
-                var dynamicText = new DynamicTexts();
-                this.NavigationSubTitle.Text = await dynamicText.GetHomePageText(PersistanceManager.GetLanguageName());
-                this.PannicButtonText.Text = await dynamicText.GetPannicButtonText(PersistanceManager.GetLanguageName());
+                    var dynamicText = new DynamicTexts();
+                    this.NavigationSubTitle.Text = await dynamicText.GetHomePageText(PersistanceManager.GetLanguageName());
+                    this.PannicButtonText.Text = await dynamicText.GetPannicButtonText(PersistanceManager.GetLanguageName());
 
-                CountrySettingsModel countrySettings = await new CountrySettings().GetCountrySettings(PersistanceManager.GetCountryId());
+                    CountrySettingsModel countrySettings = await new CountrySettings().GetCountrySettings(PersistanceManager.GetCountryId());
 
-                PersistanceManager.SetDefaultEmail(countrySettings.CountryDefaultEmailTo);
-                PersistanceManager.SetDefaultPhone(countrySettings.CountryDefaultPhone);
+                    PersistanceManager.SetDefaultEmail(countrySettings.CountryDefaultEmailTo);
+                    PersistanceManager.SetDefaultPhone(countrySettings.CountryDefaultPhone);
 
-                // Cached only after both texts were fetched, so the offline branch later shows the
-                // last online values.
-                await App.Database.SetOfflineText("HomeSubText", PersistanceManager.GetLanguageName(), NavigationSubTitle.Text);
-                await App.Database.SetOfflineText("PanicButtonText", PersistanceManager.GetLanguageName(), PannicButtonText.Text);
-                ((TabbedMainView)this.Parent.Parent).FinishToDownload("Home");
+                    // Cached only after both texts were fetched, so the offline branch later shows the
+                    // last online values.
+                    await App.Database.SetOfflineText("HomeSubText", PersistanceManager.GetLanguageName(), NavigationSubTitle.Text);
+                    await App.Database.SetOfflineText("PanicButtonText", PersistanceManager.GetLanguageName(), PannicButtonText.Text);
+                    ((TabbedMainView)this.Parent.Parent).FinishToDownload("Home");
 
-                _IsOffline = false;
+                    _IsOffline = false;
+                }
+                catch (Exception)
+                {
+                    // A failed online load falls back to the cached texts, as offline does.
+                    isConnected = false;
+                }
             }
-            else if (!_IsOffline)
+            if (!isConnected && !_IsOffline)
             {
                 this.NavigationSubTitle.Text = await App.Database.GetOfflineText("HomeSubText", PersistanceManager.GetLanguageName());
                 this.PannicButtonText.Text = await App.Database.GetOfflineText("PanicButtonText", PersistanceManager.GetLanguageName());

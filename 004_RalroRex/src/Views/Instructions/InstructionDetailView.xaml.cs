@@ -49,9 +49,10 @@ namespace RalroRex.Views.Instructions
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            // A zero unit width doubles as "not loaded yet", and it also stays zero when a role
-            // has no checkbox steps, so such a list is fetched again every time the page appears.
-            if (unidWidth == 0)
+            // A zero or negative unit width doubles as "not loaded yet" (or loaded before layout),
+            // and it also stays zero when a role has no checkbox steps, so such a list is fetched
+            // again every time the page appears.
+            if (unidWidth <= 0)
             {
                 LoadList();
             }
@@ -134,7 +135,7 @@ namespace RalroRex.Views.Instructions
             if (totalNumberOfSteps > 0)
             {
                 // LoadBar.Width is zero or -1 until the page has been laid out, so the per-step
-                // width can come out zero or negative; the 0 check in OnAppearing then reloads on
+                // width can come out zero or negative; the check in OnAppearing then reloads on
                 // the next appearance. Example: a 300-wide bar with 4 checkbox steps gives 75 per
                 // step, so 3 ticked steps draw 225.
                 unidWidth = LoadBar.Width / totalNumberOfSteps;

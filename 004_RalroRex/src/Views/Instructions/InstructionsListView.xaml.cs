@@ -94,13 +94,12 @@ namespace RalroRex.Views.Instructions
                     try
                     {
                         // Only warms the image cache, kept for 90 days, so role images still show
-                        // offline; any failure here reaches the outer catch and ends caching for
-                        // the remaining roles.
+                        // offline; a failed download leaves only that image out, and the role's
+                        // instructions are still cached.
                         await ImageService.Instance.LoadUrl(role.Image, TimeSpan.FromDays(90)).DownloadOnlyAsync();
                     }
                     catch (Exception)
                     {
-                        throw;
                     }
 
 

@@ -107,9 +107,10 @@ namespace RalroRex.Views.Settings
             }
             catch (Exception)
             {
-                // Any failure while fetching settings only clears the selection, and no message is
-                // shown.
+                // Any failure while fetching settings clears the selection and tells the user, as a
+                // lost connection does.
                 MyListView.SelectedItem = null;
+                await DisplayAlert("Error", new ConnexionInspector().NoConnectionMessage, "OK");
             }
         }
     }

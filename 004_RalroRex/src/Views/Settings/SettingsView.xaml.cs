@@ -24,7 +24,9 @@ namespace RalroRex.Views.Settings
             NavigationPage.SetBackButtonTitle(this, "");
 
             this.BindingContext = new SettingsViewModel(Navigation);
-            MessagingCenter.Subscribe<SettingsViewModel, int>(this, "ShowAlert", ShowAlert);
+            // Only this page's own view model is answered, not those of settings pages that a
+            // rebuild of the tabs left behind.
+            MessagingCenter.Subscribe<SettingsViewModel, int>(this, "ShowAlert", ShowAlert, (SettingsViewModel)BindingContext);
 
         }
 
