@@ -86,10 +86,12 @@ namespace RalroRex.Tests
             Assert.False((await database.HasLocalAuthoritiesContent("S1", "de")));
             Assert.Null((await database.GetLocalAuthoritiesList("S2", "en")));
 
-            Assert.False((await database.HasMostImportantRuleContent()));
-            await database.UpdateMostImportantRuleList(new List<MostImportantRuleLocal> { new MostImportantRuleLocal { AccordionTitle = "A" } });
-            await database.UpdateMostImportantRuleList(new List<MostImportantRuleLocal> { new MostImportantRuleLocal { AccordionTitle = "B" } });
-            Assert.Equal(new[] { "B" }, (await database.GetMostImportantRuleList()).Select(r => r.AccordionTitle));
+            Assert.False((await database.HasMostImportantRuleContent("en")));
+            await database.UpdateMostImportantRuleList(new List<MostImportantRuleLocal> { new MostImportantRuleLocal { AccordionTitle = "A", Language = "en" } });
+            await database.UpdateMostImportantRuleList(new List<MostImportantRuleLocal> { new MostImportantRuleLocal { AccordionTitle = "B", Language = "en" } });
+            Assert.Equal(new[] { "B" }, (await database.GetMostImportantRuleList("en")).Select(r => r.AccordionTitle));
+            Assert.False((await database.HasMostImportantRuleContent("de")));
+            Assert.Empty((await database.GetMostImportantRuleList("de")));
         }
 
         [Fact]

@@ -290,11 +290,11 @@ namespace RalroRex.LocalStorage
         #region MostImportantRule
 
         /// <summary>
-        /// The rule table has no language or user column, so any row counts as content.
+        /// Only rules stored in the given language count as content.
         /// </summary>
-        public async Task<bool> HasMostImportantRuleContent()
+        public async Task<bool> HasMostImportantRuleContent(string language)
         {
-            var res = await database.Table<MostImportantRuleLocal>().FirstOrDefaultAsync();
+            var res = await database.Table<MostImportantRuleLocal>().Where(i => i.Language == language).FirstOrDefaultAsync();
             if (res == null)
             {
                 return false;
@@ -311,9 +311,9 @@ namespace RalroRex.LocalStorage
             await database.InsertAllAsync(rules);
         }
 
-        public Task<List<MostImportantRuleLocal>> GetMostImportantRuleList()
+        public Task<List<MostImportantRuleLocal>> GetMostImportantRuleList(string language)
         {
-            return database.Table<MostImportantRuleLocal>().ToListAsync();
+            return database.Table<MostImportantRuleLocal>().Where(i => i.Language == language).ToListAsync();
         }
 
         public async Task CleanMostImportantRuleList()

@@ -225,8 +225,9 @@ namespace RalroRex.Views.Instructions
 
             if (!IsSuccess)
             {
-                // Offline, the rules page can open only if its content was cached before.
-                IsSuccess = await App.Database.HasMostImportantRuleContent();
+                // Offline, the rules page can open only if its content was cached before, in the
+                // current language.
+                IsSuccess = await App.Database.HasMostImportantRuleContent(PersistanceManager.GetLanguageName());
             }
 
 

@@ -84,7 +84,8 @@ namespace RalroRex.Views.Instructions
                     mostImportantRuleLocals.Add(new MostImportantRuleLocal()
                     {
                         AccordionTitle = item.AccordionTitle,
-                        AccordionDescription = item.AccordionDescription
+                        AccordionDescription = item.AccordionDescription,
+                        Language = PersistanceManager.GetLanguageName()
                     });
                 }
                 await App.Database.UpdateMostImportantRuleList(mostImportantRuleLocals);

@@ -65,7 +65,7 @@ namespace RalroRex.Views.Instructions
             }
             else
             {
-                List<MostImportantRuleLocal> rulelist = await App.Database.GetMostImportantRuleList();
+                List<MostImportantRuleLocal> rulelist = await App.Database.GetMostImportantRuleList(PersistanceManager.GetLanguageName());
                 foreach (MostImportantRuleLocal value in rulelist)
                 {
                     ContentContainer.Children.Add(new ExpandableLabelBox()
@@ -90,11 +90,12 @@ namespace RalroRex.Views.Instructions
                 mostImportantRules.Add(new MostImportantRuleLocal()
                 {
                     AccordionTitle = model.AccordionTitle,
-                    AccordionDescription = model.AccordionDescription
+                    AccordionDescription = model.AccordionDescription,
+                    Language = PersistanceManager.GetLanguageName()
                 });
             }
-            // Every rule is passed in one call with only title and description copied; the stored
-            // rows hold nothing else from the server model.
+            // Every rule is passed in one call with only title and description copied, and the
+            // language they were read in; the stored rows hold nothing else from the server model.
             await App.Database.UpdateMostImportantRuleList(mostImportantRules);
 
         }
