@@ -236,6 +236,9 @@ namespace RalroRex.Services.Sitecore.Guidelines
                     model.Title = string.Empty;
                     model.Body = item["SimpleTextContent"].RawValue;
                     break;
+                default:
+                    // Not a guideline template: the caller skips it.
+                    return null;
             }
 
             return model;
