@@ -77,6 +77,8 @@ namespace RalroRex.Utils.Components
                 }
                 else
                 {
+                    ArrowButton.Rotation = 0;
+                    ExpandContent.Opacity = 0;
                     ExpandContent.HeightRequest = 0;
                 }
                 
@@ -95,9 +97,9 @@ namespace RalroRex.Utils.Components
 
         public async void ExpandButton_OnClick(object sender, EventArgs e)
         {
-            // Taps during an animation are ignored, so a new height animation never starts from a
-            // half-open state.
-            if (IsAnimationRunning)
+            // Taps during an animation, the collapse's height animation included, are ignored, so a
+            // new height animation never starts from a half-open state.
+            if (IsAnimationRunning || this.AnimationIsRunning("ExpandSize"))
             {
                 return;
             }
