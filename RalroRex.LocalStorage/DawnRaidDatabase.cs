@@ -145,7 +145,7 @@ namespace RalroRex.LocalStorage
         /// </summary>
         public async Task<List<string>> GetAuthorityNames()
         {
-            var authoryNames = new List<string>();
+            var authorityNames = new List<string>();
             // ToListAsync returns an empty list rather than null, so with no rows the result is
             // empty.
             var res = await database.Table<OfflineText>().Where(i => i.Key == "AuthorityName").ToListAsync();
@@ -154,11 +154,11 @@ namespace RalroRex.LocalStorage
             {
                 foreach (var authorityName in res)
                 {
-                    authoryNames.Add(authorityName.Value);
+                    authorityNames.Add(authorityName.Value);
                 }
             }
 
-            return authoryNames;
+            return authorityNames;
         }
 
         public async Task SetAuthorityNames(List<string> listOfNames)
@@ -281,9 +281,7 @@ namespace RalroRex.LocalStorage
         /// </summary>
         public async Task CleanInstructionList(string language)
         {
-            // Deletes only StorageInstructions rows; the Lawyer type is just the row type of an
-            // empty result.
-            await database.QueryAsync<Lawyer>("DELETE FROM [StorageInstructions] WHERE Language = ?", language);
+            await database.QueryAsync<StorageInstructions>("DELETE FROM [StorageInstructions] WHERE Language = ?", language);
         }
         #endregion
 

@@ -40,7 +40,7 @@ namespace RalroRex.LocalStorage
         private const string _ROLE = "ContactRole";
         private const string _GEOLOCATION = "ContactGeo";
         private const string _INDUSTRYSECTOR = "ContactIndustrySector";
-        private const string _BESTATCMS = "ContactBestAtTALDAREN";
+        private const string _BESTATTALDAREN = "ContactBestAtTALDAREN";
 
         #region GET
         public static string GetUser()
@@ -88,7 +88,7 @@ namespace RalroRex.LocalStorage
                 {
                     return null;
                 }
-                return a?.Properties[_COUNTRYDISPLAYNAME] ?? "";
+                return a.Properties[_COUNTRYDISPLAYNAME] ?? "";
             }
             catch { return null; }
         }
@@ -183,22 +183,22 @@ namespace RalroRex.LocalStorage
         {
             try
             {
-                Dictionary<string, string> emptyList = new Dictionary<string, string>();
+                Dictionary<string, string> contactDetails = new Dictionary<string, string>();
                 var a = AccountStore.Create().FindAccountsForService(_CONTACT_ID).FirstOrDefault();
                 if (a == null)
                 {
-                    return emptyList;
+                    return contactDetails;
                 }
-                emptyList.Add("FirstName", a?.Properties[_FIRSTNAME] ?? "");
-                emptyList.Add("LastName", a?.Properties[_LASTNAME] ?? "");
-                emptyList.Add("Name", a?.Properties[_NAME] ?? "");
-                emptyList.Add("Organisation", a?.Properties[_ORGANISATION] ?? "");
-                emptyList.Add("JobTitle", a?.Properties[_JOBTITLE] ?? "");
-                emptyList.Add("Role", a?.Properties[_ROLE] ?? "");
-                emptyList.Add("GeoLocation", a?.Properties[_GEOLOCATION] ?? "");
-                emptyList.Add("IndustrySector", a?.Properties[_INDUSTRYSECTOR] ?? "");
-                emptyList.Add("BestAtTALDAREN", a?.Properties[_BESTATCMS] ?? "");
-                return emptyList;
+                contactDetails.Add("FirstName", a.Properties[_FIRSTNAME] ?? "");
+                contactDetails.Add("LastName", a.Properties[_LASTNAME] ?? "");
+                contactDetails.Add("Name", a.Properties[_NAME] ?? "");
+                contactDetails.Add("Organisation", a.Properties[_ORGANISATION] ?? "");
+                contactDetails.Add("JobTitle", a.Properties[_JOBTITLE] ?? "");
+                contactDetails.Add("Role", a.Properties[_ROLE] ?? "");
+                contactDetails.Add("GeoLocation", a.Properties[_GEOLOCATION] ?? "");
+                contactDetails.Add("IndustrySector", a.Properties[_INDUSTRYSECTOR] ?? "");
+                contactDetails.Add("BestAtTALDAREN", a.Properties[_BESTATTALDAREN] ?? "");
+                return contactDetails;
             }
             catch { return new Dictionary<string, string>(); }
         }
@@ -300,7 +300,7 @@ namespace RalroRex.LocalStorage
             a.Properties.Add(_ROLE, Role);
             a.Properties.Add(_GEOLOCATION, GeoLocation);
             a.Properties.Add(_INDUSTRYSECTOR, IndustrySector);
-            a.Properties.Add(_BESTATCMS, BestAtTALDAREN);
+            a.Properties.Add(_BESTATTALDAREN, BestAtTALDAREN);
             AccountStore.Create().Save(a, _CONTACT_ID);
         }
         #endregion
