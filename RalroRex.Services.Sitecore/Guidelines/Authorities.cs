@@ -15,7 +15,7 @@ namespace RalroRex.Services.Sitecore.Guidelines
 
         private const string _COLLAPSINGGUIDELIID = "F5B78B9D-6252-4FFA-9A13-2A4A9854320C";
         private const string _INFORMATIONGUIDELIID = "CB0707B4-F59F-4628-AEFB-09D909CAAABC";
-        private const string _SIMPLETEXTGGUIDELIID = "062C7CF8-5DB3-4629-8E76-D68613B2EDB1";
+        private const string _SIMPLETEXTGUIDELIID = "062C7CF8-5DB3-4629-8E76-D68613B2EDB1";
 
         #region Public Methods
 
@@ -42,10 +42,10 @@ namespace RalroRex.Services.Sitecore.Guidelines
 
                     var authoritiesByCountry = await SitecoreSession.Session.ReadChildrenAsync(readAuthoritiesRequestByCountry);
 
-                    foreach (var itemx in authoritiesByCountry)
+                    foreach (var authority in authoritiesByCountry)
                     {
-                        if (itemx != null && (itemx["AuthorityTitle"].RawValue != string.Empty && itemx["AuthorityTitle"].RawValue != "$name"))
-                            authorityTitleList.Add(itemx["AuthorityTitle"].RawValue);
+                        if (authority != null && (authority["AuthorityTitle"].RawValue != string.Empty && authority["AuthorityTitle"].RawValue != "$name"))
+                            authorityTitleList.Add(authority["AuthorityTitle"].RawValue);
                     }
                 }
 
@@ -174,7 +174,7 @@ namespace RalroRex.Services.Sitecore.Guidelines
                 authority.SitecoreId = item["ItemID"].RawValue;
                 authority.AuthorityTitle = item["AuthorityTitle"].RawValue;
                 authority.AuthorityImage = await new MethodExtension().GetMediaUrl(item["AuthorityImage"].RawValue);
-                authority.Guidelines = authority.Guidelines = new List<GuidelineModel>();
+                authority.Guidelines = new List<GuidelineModel>();
 
                 var readGuidelineRequest = ItemSSCRequestBuilder
                     .ReadChildrenRequestWithId(section.Id)
@@ -217,9 +217,7 @@ namespace RalroRex.Services.Sitecore.Guidelines
         private GuidelineModel GetGuideline(ISitecoreItem item)
         {
             var model = new GuidelineModel();
-            var kindOfGuideline = item["TemplateID"].RawValue.ToUpper();
-            kindOfGuideline = kindOfGuideline.Replace("{", "");
-            switch (kindOfGuideline.Replace("}", ""))
+            switch (item["TemplateID"].RawValue.ToUpper().Replace("{", "").Replace("}", ""))
             {
                 case _COLLAPSINGGUIDELIID:
                     model.KindOfGuideline = "Accordion";
@@ -231,7 +229,7 @@ namespace RalroRex.Services.Sitecore.Guidelines
                     model.Title = string.Empty;
                     model.Body = item["SubStepValue"].RawValue;
                     break;
-                case _SIMPLETEXTGGUIDELIID:
+                case _SIMPLETEXTGUIDELIID:
                     model.KindOfGuideline = "SimpleText";
                     model.Title = string.Empty;
                     model.Body = item["SimpleTextContent"].RawValue;
