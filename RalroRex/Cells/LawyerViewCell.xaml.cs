@@ -36,12 +36,11 @@ namespace RalroRex.Cells
 
         void EmailToLawyer(object sender, System.EventArgs args)
         {
-            // Despite its name, this holds the lawyer's e-mail address read from the bound label
-            // and is what SendContactEmail receives.
-            string emailBody = EmailLabel.Text;
+            // The lawyer's e-mail address, read from the bound label.
+            string emailAddress = EmailLabel.Text;
 
             EmailGenerator emailGenerator = new EmailGenerator();
-            emailGenerator.SendContactEmail(emailBody);
+            emailGenerator.SendContactEmail(emailAddress);
 
             // Log selected lawyer to Firebase
             IFirebaseAnalytics _firebaseAnalytics = DependencyService.Get<IFirebaseAnalytics>();
@@ -53,7 +52,7 @@ namespace RalroRex.Cells
             parameters.Add("LawyerName", LawyerName.Text);
             // The "LawyerPhone" key here carries the e-mail address, so analytics for EmailLawyer
             // and CallLawyer share a key with different meanings.
-            parameters.Add("LawyerPhone", emailBody);
+            parameters.Add("LawyerPhone", emailAddress);
             _firebaseAnalytics.LogEvent("EmailLawyer", parameters);
         }
 

@@ -119,10 +119,10 @@ namespace RalroRex.Views.Guidelines
                         Text = AuthorityList[i].AuthorityTitle
                     };
 
-                    var ChangeAuthority = new TapGestureRecognizer();
-                    ChangeAuthority.Tapped += AuthorityClick;
-                    ChangeAuthority.NumberOfTapsRequired = 1;
-                    labelSelector.GestureRecognizers.Add(ChangeAuthority);
+                    var authorityTap = new TapGestureRecognizer();
+                    authorityTap.Tapped += AuthorityClick;
+                    authorityTap.NumberOfTapsRequired = 1;
+                    labelSelector.GestureRecognizers.Add(authorityTap);
 
                     BoxView AuthorityIndicator = new BoxView
                     {
@@ -156,8 +156,7 @@ namespace RalroRex.Views.Guidelines
 
         private void AuthorityClick(object sender, EventArgs e)
         {
-            var o = (Label)sender;
-            var text = o.Text;
+            var text = ((Label)sender).Text;
 
             // The tapped tab is found by its title. If two authorities share a title, the first
             // match wins, and the later tab can never be selected.
@@ -231,12 +230,12 @@ namespace RalroRex.Views.Guidelines
                 {
                     case "Accordion":
 
-                        ExpandableLabelBox expendableText = new ExpandableLabelBox
+                        ExpandableLabelBox expandableText = new ExpandableLabelBox
                         {
                             Title = item.Title,
                             ContentText = item.Body
                         };
-                        ContentContainer.Children.Add(expendableText);
+                        ContentContainer.Children.Add(expandableText);
 
                         break;
                     case "Information":

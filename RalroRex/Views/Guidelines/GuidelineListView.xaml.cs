@@ -245,12 +245,12 @@ namespace RalroRex.Views.Guidelines
                     var section = (SectionModel)item;
                     // Online sections open directly. When the connection has dropped since
                     // loading, they fall back to the same local check.
-                    var hasLocalContent = connexionInspector.IsConnectedToInternet();
-                    if (!hasLocalContent)
+                    var contentReady = connexionInspector.IsConnectedToInternet();
+                    if (!contentReady)
                     {
-                        hasLocalContent = await App.Database.HasLocalAuthoritiesContent(section.SitecoreId, PersistanceManager.GetLanguageName());
+                        contentReady = await App.Database.HasLocalAuthoritiesContent(section.SitecoreId, PersistanceManager.GetLanguageName());
                     }
-                    if (hasLocalContent)
+                    if (contentReady)
                     {
                         await Navigation.PushAsync(new GuidelineDetailView(section.SitecoreId, section.Title));
                     }

@@ -23,9 +23,9 @@ namespace RalroRex.Views.Instructions
     {
         private int numberOfCompleteSteps = 0;
         private int totalNumberOfSteps = 0;
-        private double unidWidth = 0;
+        private double unitWidth = 0;
         string RoleId;
-        string Title;
+        string RoleTitle;
 
         public InstructionDetailView(string roleId, string title)
         {
@@ -42,7 +42,7 @@ namespace RalroRex.Views.Instructions
                 LoadList();
             });
             RoleId = roleId;
-            Title = title;
+            RoleTitle = title;
             SubNavigationTitle.Text = title;
         }
 
@@ -52,7 +52,7 @@ namespace RalroRex.Views.Instructions
             // A zero or negative unit width doubles as "not loaded yet" (or loaded before layout),
             // and it also stays zero when a role has no checkbox steps, so such a list is fetched
             // again every time the page appears.
-            if (unidWidth <= 0)
+            if (unitWidth <= 0)
             {
                 LoadList();
             }
@@ -80,7 +80,7 @@ namespace RalroRex.Views.Instructions
 
             if (connexionInspector.IsConnectedToInternet())
             {
-                List<InstructionModel> instructionSitecoreList = await new global::RalroRex.Services.Sitecore.Instructions.Instructions().GetInstructionList(RoleId, PersistanceManager.GetLanguageName());
+                List<InstructionModel> instructionSitecoreList = await new Services.Sitecore.Instructions.Instructions().GetInstructionList(RoleId, PersistanceManager.GetLanguageName());
                 // The fetched list overwrites the cache for this role and language before the
                 // ticked states are read, so the offline branch shows the same steps later.
                 await SitecoreInstructionToLocal(instructionSitecoreList);
@@ -102,7 +102,7 @@ namespace RalroRex.Views.Instructions
                 IFirebaseAnalytics firebaseAnalytics = DependencyService.Get<IFirebaseAnalytics>();
                 var attributes = new Dictionary<string, string>
                 {
-                    { "Name", Title },
+                    { "Name", RoleTitle },
                     { "SitecoreID", RoleId },
                     { "Country", PersistanceManager.GetCountryDisplayName() },
                     { "Language", PersistanceManager.GetLanguageName() }
@@ -138,12 +138,12 @@ namespace RalroRex.Views.Instructions
                 // width can come out zero or negative; the check in OnAppearing then reloads on
                 // the next appearance. Example: a 300-wide bar with 4 checkbox steps gives 75 per
                 // step, so 3 ticked steps draw 225.
-                unidWidth = LoadBar.Width / totalNumberOfSteps;
-                LoadProgress.WidthRequest = (unidWidth * numberOfCompleteSteps);
+                unitWidth = LoadBar.Width / totalNumberOfSteps;
+                LoadProgress.WidthRequest = (unitWidth * numberOfCompleteSteps);
             }
             else
             {
-                unidWidth = 0;
+                unitWidth = 0;
             }
 
             InstructionsListView.ItemsSource = instructionList;
@@ -182,7 +182,7 @@ namespace RalroRex.Views.Instructions
             if(numberOfCompleteSteps < totalNumberOfSteps)
             {
                 numberOfCompleteSteps += 1;
-                var rect = new Rectangle(0, 0, numberOfCompleteSteps * unidWidth, 15);
+                var rect = new Rectangle(0, 0, numberOfCompleteSteps * unitWidth, 15);
                 await LoadProgress.LayoutTo(rect, 400, Easing.Linear);
             }
         }
@@ -194,7 +194,7 @@ namespace RalroRex.Views.Instructions
             if ( numberOfCompleteSteps > 0 )
             {
                 numberOfCompleteSteps -= 1;
-                var rect = new Rectangle(0, 0, numberOfCompleteSteps * unidWidth, 15);
+                var rect = new Rectangle(0, 0, numberOfCompleteSteps * unitWidth, 15);
                 await LoadProgress.LayoutTo(rect, 400, Easing.Linear);
             }
         }
@@ -219,9 +219,9 @@ namespace RalroRex.Views.Instructions
 
         async void GotoMostImportantRules_Click(Object sender, EventArgs args)
         {
-            var conexionInspector = new ConnexionInspector();
+            var connexionInspector = new ConnexionInspector();
 
-            bool IsSuccess = conexionInspector.IsConnectedToInternet();
+            bool IsSuccess = connexionInspector.IsConnectedToInternet();
 
             if (!IsSuccess)
             {
@@ -237,7 +237,7 @@ namespace RalroRex.Views.Instructions
             }
             else
             {
-                await DisplayAlert("Error", conexionInspector.NoConnectionMessage, "OK");
+                await DisplayAlert("Error", connexionInspector.NoConnectionMessage, "OK");
             }
         }
 

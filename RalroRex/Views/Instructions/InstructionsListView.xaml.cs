@@ -112,7 +112,7 @@ namespace RalroRex.Views.Instructions
                     {
                         // Buttons are stored as a JSON string because the local row holds flat
                         // values only.
-                        string butons = JsonConvert.SerializeObject(item.Buttons);
+                        string buttons = JsonConvert.SerializeObject(item.Buttons);
                         locals.Add(new InstructionLocal()
                         {
                             SitecoreId = item.SitecoreId,
@@ -120,7 +120,7 @@ namespace RalroRex.Views.Instructions
                             Text = item.Text,
                             HasButtons = item.HasButtons,
                             KindOfCell = item.KindOfCell,
-                            Buttons = butons,
+                            Buttons = buttons,
                             Language = PersistanceManager.GetLanguageName()
                         });
                     }

@@ -179,13 +179,13 @@ namespace RalroRex.Views.Login
                             if (!login.IsAnonymous(user, pass))
                             {
                                 // Track Login
-                                LoginTracker lTracker = new LoginTracker();
-                                await lTracker.TrackLogin();
+                                LoginTracker loginTracker = new LoginTracker();
+                                await loginTracker.TrackLogin();
 
-                                //GET CONTACT2
-                                ContactInformation cInfos = new ContactInformation();
-                                var Contact2 = await cInfos.GetContact();
-                                PersistanceManager.SetContactSettings(Contact2.FirstName, Contact2.LastName, Contact2.Name, Contact2.Organisation, Contact2.JobTitle, Contact2.Role, Contact2.GeoLocation, Contact2.IndustrySector, Contact2.BestAtTALDAREN);
+                                // Get the contact
+                                ContactInformation contactInformation = new ContactInformation();
+                                var contact = await contactInformation.GetContact();
+                                PersistanceManager.SetContactSettings(contact.FirstName, contact.LastName, contact.Name, contact.Organisation, contact.JobTitle, contact.Role, contact.GeoLocation, contact.IndustrySector, contact.BestAtTALDAREN);
                             }
 
                             //Go to MainPage
@@ -193,7 +193,7 @@ namespace RalroRex.Views.Login
                         }
                         else
                         {
-                            IsNotLogged();
+                            ShowLoginChoices();
                         }
                     }
                     else
@@ -208,18 +208,18 @@ namespace RalroRex.Views.Login
                 }
                 else
                 {
-                    IsNotLogged();
+                    ShowLoginChoices();
                 }
             }
             catch
             {
                 // Any failure in storage, sign-in, tracking or contact loading falls back to the
                 // choice screen instead of leaving the spinner running.
-                IsNotLogged();
+                ShowLoginChoices();
             }
         }
 
-        private async void IsNotLogged()
+        private async void ShowLoginChoices()
         {
             // The spinner fades out before the content fades in; the content starts at opacity 0
             // in the XAML so it does not appear suddenly.

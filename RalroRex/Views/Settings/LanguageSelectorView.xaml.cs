@@ -44,11 +44,11 @@ namespace RalroRex.Views.Settings
                 {
                     // The picker shows English culture names; an unknown language code makes
                     // GetCultureInfo throw, which aborts the load.
-                    var getName = CultureInfo.GetCultureInfo(ListOfLanguages[i].LanguageName).EnglishName;
-                    items.Add(getName);
+                    var englishName = CultureInfo.GetCultureInfo(ListOfLanguages[i].LanguageName).EnglishName;
+                    items.Add(englishName);
                     // Matching by English name means index stays 0 when the saved language is not
                     // offered, so the first entry is preselected.
-                    if (getName == CultureInfo.GetCultureInfo(selectedLanguage).EnglishName)
+                    if (englishName == CultureInfo.GetCultureInfo(selectedLanguage).EnglishName)
                     {
                         index = i;
                     }
@@ -80,7 +80,7 @@ namespace RalroRex.Views.Settings
             try
             {
                 ConnexionInspector connexion = new ConnexionInspector();
-                // Langugae Selection change application wide 
+                // Language selection changes application wide 
                 if (ListOfLanguages[LanguagePicker.SelectedIndex].LanguageName != PersistanceManager.GetLanguageName())
                 {
                     if (connexion.IsConnectedToInternet())
