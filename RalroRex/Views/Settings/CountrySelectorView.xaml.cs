@@ -43,11 +43,9 @@ namespace RalroRex.Views.Settings
             var connexionInspector = new ConnexionInspector();
             if (connexionInspector.IsConnectedToInternet())
             {
-                var l = new LoginSitecore();
-                await l.CheckSession(PersistanceManager.GetUser(), PersistanceManager.GetPassword());
+                await new LoginSitecore().CheckSession(PersistanceManager.GetUser(), PersistanceManager.GetPassword());
 
-                var countrySettings = new Countries();
-                MyListView.ItemsSource = await countrySettings.GetCountryList();
+                MyListView.ItemsSource = await new Countries().GetCountryList();
             }
             else
             {

@@ -54,8 +54,7 @@ namespace RalroRex.Views.Tabbed
 
 			// The spinner runs only when online at construction; offline, FinishToDownload never
 			// stops anything.
-			ConnexionInspector _ConnexionInspector = new ConnexionInspector();
-			if (_ConnexionInspector.IsConnectedToInternet())
+			if (new ConnexionInspector().IsConnectedToInternet())
 			{
 				DependencyService.Get<IStatusBarSpinner>().RunSpinner();
 				_IsDownloading = true;
@@ -88,7 +87,7 @@ namespace RalroRex.Views.Tabbed
 			}
 			catch
 			{
-				// Apparently AmpCenter might not always work !
+				// Apparently AppCenter might not always work !
 			}
 		}
 
