@@ -13,6 +13,7 @@ using System.Windows.Input;
 using RalroRex.LocalStorage;
 using Plugin.Connectivity;
 using Xamarin.Forms;
+using RalroRex.Services.Sitecore;
 using RalroRex.Services.Sitecore.Settings;
 using RalroRex.Utils.Helpers;
 using RalroRex.Services.Sitecore.Settings.Models;
@@ -124,9 +125,9 @@ namespace RalroRex.ViewModels.Settings
             MessagingCenter.Subscribe<CountrySelectorView, ContryForSettingsModel>(this, "CountryChangeForSettings", CountryChange);
             MessagingCenter.Subscribe<PhoneChangeView>(this, "PhoneChange", PhoneChange);
 
-            // "AppGuestUser" is the stored user name that marks guest mode; any other value is
-            // treated as a signed-in account.
-            if (PersistanceManager.GetUser() != "AppGuestUser")
+            // The guest account's user name marks guest mode; any other stored user is treated
+            // as a signed-in account.
+            if (PersistanceManager.GetUser() != Constants._AnName)
             {
                 this.IsAccountSettings = true;
                 this.IsAnonymousSettings = false;
